@@ -7,9 +7,9 @@ namespace UniversalCommunicatorPlugin
   using App.Helpers;
   using Awesome.Iiko.ViewSession;
   using Awesome.Iiko.ViewSession.Enums;
-  using Clients.Bellissimo.Clients;
-  using Clients.Bellissimo.Interfaces;
-  using Clients.Bellissimo.Models;
+  using Clients.Ixtano.Clients;
+  using Clients.Ixtano.Interfaces;
+  using Clients.Ixtano.Models;
   using LazyCache;
   using Ninject;
   using Plugin.Extension;
@@ -43,9 +43,9 @@ namespace UniversalCommunicatorPlugin
         .AddDependency(x => new CachingService() as IAppCache);
 
       ServiceProvider
-        .AddDependency<IBellissimoConfig>(
+        .AddDependency<IIxtanoConfig>(
           x => ServiceProvider.Container.Get<IAppCache>()
-            .GetOrAdd(nameof(BellissimoConfig), BellissimoConfigHelper.Load, TimeSpan.FromMinutes(5)));
+            .GetOrAdd(nameof(IxtanoConfig), IxtanoConfigHelper.Load, TimeSpan.FromMinutes(5)));
 
       ServiceProvider
         .AddDependency<IUniversalCommutatorConfig>(

@@ -42,23 +42,9 @@ namespace UniversalCommunicatorPlugin.App.Handlers
 				}
 				var fiscalData = _client.Sale(_orderConverter.GetSaleRequest(obj.order)) ?? throw new ArgumentNullException("Не удалось получить фискальные данные");
 
-				var document = new Document()
-				{
-					Markup = new XElement("left")
-				};
-				document.Markup.Add(new XElement("left", "Фискальная информация"));
-				document.Markup.Add(new XElement("pair",
-					new XAttribute("left", "Номер версии ВК"), new XAttribute("right", obj.order.Number)));
-				document.Markup.Add(new XElement("pair",
-					new XAttribute("left", "Серийный номер ФМ"), new XAttribute("right", fiscalData.TerminalId)));
-				document.Markup.Add(new XElement("pair",
-					new XAttribute("left", "Номер чека"), new XAttribute("right", $"№ {fiscalData.ReceiptSeq}")));
-				document.Markup.Add(new XElement("pair",
-					new XAttribute("left", "Фискальный признак"), new XAttribute("right", fiscalData.FiscalSign)));
-				document.Markup.Add(new XElement("pair",
-					new XAttribute("left", "Дата и время"), new XAttribute("right", DateTime.ParseExact(fiscalData.DateTime, "yyyyMMddHHmmss", CultureInfo.CurrentCulture).ToString("dd.MM.yyyy HH:mm:ss"))));
-				document.Markup.Add(new XElement("qrcode", fiscalData.QrCodeURL));
+				var document = fiscalData.GetFiscalDocument(obj.order);
 				AddExternalDataToOrderHelper.AddData.OnNext(new SendExternalData() { Key = "UniversalCommunicator", ExternalData = fiscalData.StringToJson(), Order = obj.order.Id });
+				PluginContext.Operations.TryGetReceiptChequePrinter().Print(document);
 			}
 			catch (ArgumentNullException e)
 			{

@@ -1,0 +1,30 @@
+namespace UniversalCommunicatorPlugin.App.Wpf.Base
+{
+  using System;
+  using System.Windows.Input;
+
+  /// <summary>
+  /// Команда, выполняющая действие, когда оно доступно
+  /// </summary>
+  internal class RelayCommand : ICommand
+  {
+    private readonly Action _execute;
+    private readonly Func<bool> _canExecute;
+
+    public RelayCommand(Action execute, Func<bool> canExecute = null)
+    {
+      _execute = execute;
+      _canExecute = canExecute;
+    }
+
+    public event EventHandler CanExecuteChanged
+    {
+      add => CommandManager.RequerySuggested += value;
+      remove => CommandManager.RequerySuggested -= value;
+    }
+
+    public bool CanExecute(object parameter) => _canExecute?.Invoke() ?? true;
+
+    public void Execute(object parameter) => _execute();
+  }
+}
