@@ -35,6 +35,7 @@ namespace FrontHost
 		public readonly Dictionary<string, Action<(IViewManager, IOrder, ICashRegisterInfo)>> OrderButtons = new Dictionary<string, Action<(IViewManager, IOrder, ICashRegisterInfo)>>();
 		private readonly string _configsDirectory;
 		public Order Order;
+		public bool NoReceiptPrinter;
 		public IFrontPlugin Plugin;
 
 		public Host(string configsDirectory)
@@ -127,7 +128,7 @@ namespace FrontHost
 			Print($"order {order.Number} external data {key}: {value}");
 		}
 		public ICredentials GetCredentials() => this;
-		public IReceiptPrinter TryGetReceiptChequePrinter() => this;
+		public IReceiptPrinter TryGetReceiptChequePrinter() => NoReceiptPrinter ? null : this;
 		public void Print(Document document) => Print("printed: " + document.Markup);
 		public void ShowOkPopup(string title, string message) => Print($"popup {title}: {message}");
 		public string GetConfigsDirectoryPath() => _configsDirectory;

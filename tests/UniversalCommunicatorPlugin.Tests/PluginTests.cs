@@ -174,6 +174,17 @@ namespace UniversalCommunicatorPlugin.Tests
 		{
 			Shift(true);
 			var order = _fixture.NewOrder();
+			_host.NoReceiptPrinter = true;
+			try
+			{
+				Assert.Matches("^error: (?s).*Не найден принтер чеков", Run(order, "manual")[1]);
+				Assert.Empty(order.ExternalData);
+				Assert.Empty(FiscalRequests);
+			}
+			finally
+			{
+				_host.NoReceiptPrinter = false;
+			}
 			var output = Run(order, "manual");
 			Assert.Equal(new[] { "uc/sale 200" }, FiscalRequests);
 			Assert.True(order.ExternalData.ContainsKey("UniversalCommunicator"));

@@ -40,11 +40,12 @@ namespace UniversalCommunicatorPlugin.App.Handlers
 				{
 					return;
 				}
+				var printer = PluginContext.Operations.TryGetReceiptChequePrinter() ?? throw new ArgumentNullException("Не найден принтер чеков");
 				var fiscalData = _client.Sale(_orderConverter.GetSaleRequest(obj.order)) ?? throw new ArgumentNullException("Не удалось получить фискальные данные");
 
 				var document = fiscalData.GetFiscalDocument(obj.order);
 				AddExternalDataToOrderHelper.AddData.OnNext(new SendExternalData() { Key = "UniversalCommunicator", ExternalData = fiscalData.StringToJson(), Order = obj.order.Id });
-				PluginContext.Operations.TryGetReceiptChequePrinter().Print(document);
+				printer.Print(document);
 			}
 			catch (ArgumentNullException e)
 			{
