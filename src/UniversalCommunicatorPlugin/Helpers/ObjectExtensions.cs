@@ -60,7 +60,7 @@ namespace UniversalCommunicatorPlugin.App.Helpers
 		/// <summary>
 		/// Попытка парсинга в Int32, при неудаче вернёт 0
 		/// </summary>
-		public static Int32 TryToUInt32Parse(this Object src)
+		public static Int32 TryToInt32Parse(this Object src)
 		{
 			try
 			{

@@ -57,20 +57,20 @@ namespace UniversalCommunicatorPlugin.App.Helpers
 					}
 					var orderItem = new SaleItem()
 					{
-						Amount = (Int32)(product.Amount * 1000).TryToUInt32Parse(),
+						Amount = (product.Amount * 1000).TryToInt32Parse(),
 						Barcode = menuItem.PackageCode,
 						Name = product.Product.Name,
-						Price = (Int32)(product.Cost * 100).TryToUInt32Parse(),
-						VatPercent = (Int32)product.TaxPercent.TryToUInt32Parse(),
+						Price = (product.Cost * 100).TryToInt32Parse(),
+						VatPercent = product.TaxPercent.TryToInt32Parse(),
 						ClassCode = menuItem.Ikpu,
-						Discount = (Int32)((product.Cost - product.ResultSum) * 100).TryToUInt32Parse()
+						Discount = ((product.Cost - product.ResultSum) * 100).TryToInt32Parse()
 					};
-					orderItem.Vat = (Int32)orderItem.Price.GetPercent(orderItem.VatPercent).TryToUInt32Parse();
+					orderItem.Vat = orderItem.Price.GetPercent(orderItem.VatPercent).TryToInt32Parse();
 					request.SaleParams.Items.Add(orderItem);
 				}
 			}
-			request.SaleParams.ReceivedCard = (Int32)(order.Payments.Where(x => x.Type.Kind == PaymentTypeKind.Card).Sum(x => x.Sum) * 100).TryToUInt32Parse();
-			request.SaleParams.ReceivedCash = (Int32)(order.Payments.Where(x => x.Type.Kind != PaymentTypeKind.Card).Sum(x => x.Sum) * 100).TryToUInt32Parse();
+			request.SaleParams.ReceivedCard = (order.Payments.Where(x => x.Type.Kind == PaymentTypeKind.Card).Sum(x => x.Sum) * 100).TryToInt32Parse();
+			request.SaleParams.ReceivedCash = (order.Payments.Where(x => x.Type.Kind != PaymentTypeKind.Card).Sum(x => x.Sum) * 100).TryToInt32Parse();
 
 			return request;
 		}
