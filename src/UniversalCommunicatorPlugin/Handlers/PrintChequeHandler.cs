@@ -41,15 +41,15 @@ namespace UniversalCommunicatorPlugin.App.Handlers
 				{
 					return;
 				}
-				var request1 = _orderConverter.GetSaleRequest(obj.order);
+				var saleRequest = _orderConverter.GetSaleRequest(obj.order);
 				var request = new RefundSaleRequest()
 				{
-					CompanyAddress = request1.CompanyAddress,
-					CompanyInn = request1.CompanyInn,
-					CompanyName = request1.CompanyName,
-					ExstraInfo = request1.ExstraInfo,
-					SaleParams = request1.SaleParams,
-					StaffName = request1.StaffName,
+					CompanyAddress = saleRequest.CompanyAddress,
+					CompanyInn = saleRequest.CompanyInn,
+					CompanyName = saleRequest.CompanyName,
+					ExstraInfo = saleRequest.ExstraInfo,
+					SaleParams = saleRequest.SaleParams,
+					StaffName = saleRequest.StaffName,
 					Information = new RefundInformation()
 					{
 						DateTime = fiscalData.DateTime,
