@@ -44,7 +44,7 @@ namespace UniversalCommunicatorPlugin.App.Handlers
 				var fiscalData = _client.Sale(_orderConverter.GetSaleRequest(obj.order)) ?? throw new ArgumentNullException("Не удалось получить фискальные данные");
 
 				var document = fiscalData.GetFiscalDocument(obj.order);
-				AddExternalDataToOrderHelper.AddData.OnNext(new SendExternalData() { Key = "UniversalCommunicator", ExternalData = fiscalData.StringToJson(), Order = obj.order.Id });
+				AddExternalDataToOrderHelper.AddData.OnNext(new SendExternalData() { Key = "UniversalCommunicator", ExternalData = fiscalData.ToJson(), Order = obj.order.Id });
 				printer.Print(document);
 			}
 			catch (ArgumentNullException e)

@@ -21,7 +21,7 @@ namespace UniversalCommunicatorPlugin.App.Handlers
 			try
 			{
 				var fiscalData = _client.Sale(_orderConverter.GetSaleRequest(order)) ?? throw new ArgumentNullException("Не удалось получить фискальные данные");
-				AddExternalDataToOrderHelper.AddData.OnNext(new SendExternalData() { Key = "UniversalCommunicator", ExternalData = fiscalData.StringToJson(), Order = order.Id });
+				AddExternalDataToOrderHelper.AddData.OnNext(new SendExternalData() { Key = "UniversalCommunicator", ExternalData = fiscalData.ToJson(), Order = order.Id });
 				return new CashCheque() { AfterCheque = fiscalData.GetFiscalDocument(order).Markup };
 			}
 			catch (ArgumentException e)

@@ -20,7 +20,7 @@ namespace UniversalCommunicatorPlugin.App.Helpers
 			}
 		}
 
-		public static String StringToJson<T>(this T source, Formatting formatting = Formatting.None)
+		public static String ToJson<T>(this T source, Formatting formatting = Formatting.None)
 			where T : class
 		{
 			if (source == null)
