@@ -1,9 +1,6 @@
 using Resto.Front.Api;
-using Resto.Front.Api.Data.Print;
 using System;
-using System.Globalization;
 using System.Reactive.Disposables;
-using System.Xml.Linq;
 using UniversalCommunicatorClientLibrary;
 using UniversalCommunicatorClientLibrary.Models;
 using UniversalCommunicatorPlugin.App.Helpers;
