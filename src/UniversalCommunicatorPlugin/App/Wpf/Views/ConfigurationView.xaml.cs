@@ -21,7 +21,7 @@ namespace UniversalCommunicatorPlugin.App.Wpf.Views
       var view = new ConfigurationView();
       var model = new ConfigurationModel(viewManager);
       var viewModel = new ConfigurationViewModel(model);
-      return MvvmFactory.CreateWindow<ConfigurationView>(model, viewModel, view) as Window;
+      return MvvmFactory.CreateWindow<ConfigurationView>(model, viewModel, view);
     }
   }
 }
